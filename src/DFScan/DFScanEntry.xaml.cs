@@ -1,0 +1,242 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Threading;
+using TrueCredit.Client.Controls;
+using TrueCredit.Client.Framework;
+
+namespace DFScan
+{
+	/// <summary>
+	/// Interaction logic for DFScanEntry.xaml
+	/// </summary>
+    public partial class DFScanEntry : DFScanBase, IDisposable
+	{
+        private bool _disposed = false;        
+
+        #region Constructors
+        public DFScanEntry(double frequency, float bandwith, DFScanItem item)
+		{
+			this.InitializeComponent();
+            this._closeBtn = this._btnClose;
+            this._headerInfo = this._freqBandwithInfo;
+            this.DFScanItem = item;
+            this.Frequency = frequency;
+            this.Bandwidth = bandwith;
+
+            this._spectrumChart.AmplitudeAxisRange = new AxisRange<double>(-20, 60);
+            _spectrumChart.InstantDrawingStyle = InstantDrawingStyle.PeakMaxAvgVavg;
+            _spectrumChart.SimpleMode = true;
+            _spectrumChart.ShowPeakMaker = false;
+            this._spectrumChart.AutoScaleYAxis = false;
+            this._spectrumChart.AllowZoom = false;
+
+            _azimuthGauge.RelTimeAngleFontSize = 18;
+		}
+        #endregion //Constructors
+
+        #region Public Methods
+        public override void Start()
+        {
+            this.Running = true;
+            this._spectrumChart.Start();
+        }
+
+        public override void Stop()
+        {
+            this.Running = false;
+            this._spectrumChart.Stop();
+        }
+
+        public override void ReDraw()
+        {
+            this._spectrumChart.Redraw();
+        }
+
+        public override void SetSpectrumData(float[] spectrum, bool overflow, double frequency, double _prevFrequency)
+        {
+            this.Spectrum = spectrum;
+            this.Overflow = overflow;
+            this.PrevFrequency = _prevFrequency;
+
+            if (!this._spectrumControlInitialized)
+            {
+                this._azimuthGauge.ShowAngle = true;
+                int numSamples = ParamTags.GetSpectrumPoints(Bandwidth);
+                _spectrumChart.FrequencySpan = new FrequencySpan(this.Frequency, this.Bandwidth, numSamples);
+                _spectrumControlInitialized = true;
+            }
+
+            if (frequency != _prevFrequency)
+            {
+                int dwelltime = DFScanItem.ParamsProperty.GetValue<int>("dwelltime");
+                this._azimuthGauge.Reset();
+                this._azimuthGauge.DiskSpan = new int[] { dwelltime, 1 };
+            }
+            this._spectrumChart.SetData(spectrum, overflow);
+            this.MaxBeraing = _azimuthGauge.MaxBeraing;
+            this._lbMaxAngel.Content="最大概率(北)   "+ MaxBeraing.ToString("#0.0") + "°";
+            this._lbdellTime.Content = "驻留时间 " + DFScanItem.ParamsProperty.GetValue<int>("dwelltime") + " 秒";
+            this.LastUpdate = DateTime.Now;
+        }
+
+        public override void SetOtherInfo(MeasureResult mr, bool shwoAsDBM)
+        {
+            Result = mr;
+            ShwoAsDBM = shwoAsDBM;
+
+            string messageInfo = string.Empty;
+            string azimuthInfo = string.Empty;
+
+            float bearing = -1;
+            float quality = 0;
+            float level = 0;
+            float att = 0;
+            float compass = -1;
+
+            if (mr.ContainsKey("att"))
+            {
+                att = mr.Get<Single>("att");
+                DFScanItem.Att = att;
+            }
+
+            if (mr.ContainsKey("level"))
+            {
+                level = mr.Get<Single>("level");
+                if (shwoAsDBM)
+                    level = ValueConvertHelper.dBuV_dBm(level);
+
+                this._pgLevel.Value = level;
+                this._lbLevel.Text = level.ToString("f2") + _unit;
+                DFScanItem.Level = level;
+                _slLevel.Value = DFScanItem.ParamsProperty.GetValue<double>("threshold");
+
+                messageInfo += "  电平:" + level.ToString();
+            }
+
+            if (mr.ContainsKey("compass"))
+            {
+                compass = mr.Get<Single>("compass");
+            }
+            if (mr.ContainsKey("azimuth"))
+            {
+                var orginalBearing = mr.Get<Single>("azimuth");
+                if (orginalBearing == -1)
+                {
+                    if (compass == -1)
+                    {
+                        bearing = orginalBearing;
+                        this._lbAzimuth.Content = "实时:NA 电平小于门限";
+                    }
+                    else
+                    {
+                        bearing = ((float)(compass + orginalBearing)) % 360;
+                        this._lbAzimuth.Content = "罗盘:" + compass.ToString("f2") + "°\r\n电平小于门限";
+                    }
+
+                    this._azimuthGauge.SetData(new float[] { -1 });
+                    this._pgLevel.Foreground = new SolidColorBrush(Colors.LightPink);
+                    this._pgQuality.Foreground = new SolidColorBrush(Colors.LightPink);
+                }
+                else
+                {
+                    if (compass == -1)
+                    {
+                        bearing = orginalBearing;
+                        this._lbAzimuth.Content = "实时:" + bearing.ToString("f2") + "°";
+                    }
+                    else
+                    {
+                        bearing = ((float)(compass + orginalBearing)) % 360;
+                        this._lbAzimuth.Content = "罗盘:" + compass.ToString("f2") + "°\r\n实时:"
+                            + orginalBearing.ToString("f2") + "°\r\n真北:" + bearing.ToString("f2") + "°";
+                    }
+
+                    this._azimuthGauge.SetData(new float[] { bearing });
+                    this.DFScanItem.Azimuth = _azimuthGauge.MaxBeraing;
+                    this._pgLevel.Foreground = new SolidColorBrush(Colors.LimeGreen);
+                    this._pgQuality.Foreground = new SolidColorBrush(Colors.LimeGreen);
+                }
+            }
+
+            if (mr.ContainsKey("quality"))
+            {
+                quality = mr.Get<Single>("quality");
+                this._pgQuality.Value = quality;
+                this._lbQuality.Text = quality.ToString("f2") + "%";
+
+                messageInfo += "  质量:" + quality.ToString("f2") + "%";
+                DFScanItem.Quality = quality;
+            }
+
+            if (mr.ContainsKey("att"))
+            {
+                messageInfo += "  衰减:" + mr.Get<Single>("att");
+            }
+
+            this._messageInfo.Text = string.Format("{0}", messageInfo);
+            this._infoList.Text = messageInfo;
+        }
+
+        public override void LoadSettings(string value)
+        {
+            this._spectrumChart.LoadSettings(value, null);
+        }
+
+        public override string SaveSettings()
+        {
+            return this._spectrumChart.SaveSettings(null);
+        }
+
+
+        /// <summary>
+        /// 移除设置
+        /// </summary>
+        /// <param name="name"></param>
+        public override void RemoveSettings(string name)
+        {
+            XmlPropertyBag.RemoveNode(name);
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        ~DFScanEntry()
+        {
+            this.Dispose(false);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!this._disposed)
+            {
+                this._spectrumChart = null;
+
+                this._disposed = true;
+            }
+        }
+        private void _btnClose_Click(object sender, MouseButtonEventArgs e)
+        {
+            onCardClose(DFScanItem);
+        }
+
+        public override void Checked()
+        {
+            this._border.BorderBrush = new SolidColorBrush(Color.FromRgb(0x6a, 0xd8, 0xff));
+            this._border.BorderThickness = new Thickness(3);
+        }
+
+        public override void UnChecked()
+        {
+            this._border.BorderBrush = Brushes.Black;
+            this._border.BorderThickness = new Thickness(1);
+        }
+
+        #endregion //Public Methods
+	}
+}
