@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using LorriRio.Client.Controls;
+using TrueCredit.Client.Controls;
 
 namespace DFScan
 {

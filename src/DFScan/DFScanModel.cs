@@ -14,7 +14,7 @@ using System.Linq.Expressions;
 
 namespace DFScan
 {
-    public class DFScanItem : INotifyPropertyChanged
+    public partial class DFScanItem : INotifyPropertyChanged
     {
         public static T DeepCopy<T>(T obj)
         {

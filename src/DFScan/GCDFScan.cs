@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using LorriRio.Client.Framework;
+using TrueCredit.Client.Framework;
 
 namespace DFScan
 {
-    public class RealtimeModule: BlankMeasureModule
+    public class GCDFScan: BlankMeasureModule
     {
         public List<DFScanItem> _itemList;
         public int audioRate;
@@ -11,7 +11,7 @@ namespace DFScan
         public int audioBit;
         public bool SaveAudio;
         #region Construct
-        public RealtimeModule()
+        public GCDFScan()
         {
             _descriptor = new ModuleDescriptor();
             _module = this;

@@ -12,8 +12,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Linq;
-using LorriRio.Client.Controls;
-using LorriRio.Client.Framework;
+using TrueCredit.Client.Controls;
+using TrueCredit.Client.Framework;
+using DevExpress.Xpf.LayoutControl;
 
 
 namespace DFScan
@@ -129,7 +130,7 @@ namespace DFScan
                     _barEditAudioFormat.EditValue = format;
                     break;
                 case "Closed":
-                    string cachePath = Path.Combine(LorriRio.Client.Framework.FilePathNames.MScanFilePath, "DFScanListCache.dat");
+                    string cachePath = Path.Combine(TrueCredit.Client.Framework.FilePathNames.MScanFilePath, "DFScanListCache.dat");
                     saveDFScanList(cachePath, "频率表扫描列表缓存");
                     break;
 
@@ -141,7 +142,7 @@ namespace DFScan
                         _shwoAsDBM = true;
                     }
 
-                    string listPath = Path.Combine(LorriRio.Client.Framework.FilePathNames.MScanFilePath, "DFScanListCache.dat");
+                    string listPath = Path.Combine(TrueCredit.Client.Framework.FilePathNames.MScanFilePath, "DFScanListCache.dat");
                     loadDFScanList(listPath);
                     _module._itemList = _itemList;
                     break;

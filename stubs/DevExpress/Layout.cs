@@ -1,0 +1,21 @@
+// Plain stand-in for the DevExpress WPF layout controls that RealtimeUI.xaml uses:
+// FlowLayoutControl (DevExpress.Xpf.LayoutControl) and FlipView (DevExpress.Xpf.WindowsUI).
+using System.Collections;
+using System.Windows.Controls;
+
+namespace DevExpress.Xpf.LayoutControl
+{
+    /// <summary>Lays its children out in a flow, in the direction of Orientation.</summary>
+    public class FlowLayoutControl : WrapPanel
+    {
+        public IEnumerable ItemsSource { get; set; }
+    }
+}
+
+namespace DevExpress.Xpf.WindowsUI
+{
+    /// <summary>Shows one of its items at a time: the selected one.</summary>
+    public class FlipView : TabControl
+    {
+    }
+}
