@@ -4,7 +4,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
 using DevExpress.Xpf.Editors.Settings;
@@ -43,13 +42,13 @@ namespace DevExpress.Xpf.Bars
         public string GroupName { get; set; }
     }
 
-    /// <summary>A caption followed by the editor that its EditSettings make, bound to EditValue.</summary>
+    /// <summary>A caption followed by the editor that its EditSettings make, showing and setting EditValue.</summary>
     public class BarEditItem : ContentControl
     {
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register(
             "EditValue", typeof(object), typeof(BarEditItem), new FrameworkPropertyMetadata(null,
                 FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
-                (d, e) => ((BarEditItem)d).RaiseEvent(new RoutedEventArgs(EditValueChangedEvent))));
+                (d, e) => ((BarEditItem)d).OnEditValueChanged(e.NewValue)));
 
         public static readonly RoutedEvent EditValueChangedEvent = EventManager.RegisterRoutedEvent(
             "EditValueChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(BarEditItem));
@@ -81,9 +80,10 @@ namespace DevExpress.Xpf.Bars
             Content = panel;
         }
 
-        internal Binding EditValueBinding()
+        private void OnEditValueChanged(object value)
         {
-            return new Binding("EditValue") { Source = this, Mode = BindingMode.TwoWay };
+            EditSettings?.ShowValue(value);
+            RaiseEvent(new RoutedEventArgs(EditValueChangedEvent));
         }
     }
 }

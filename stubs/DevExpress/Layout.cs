@@ -2,6 +2,7 @@
 // FlowLayoutControl (DevExpress.Xpf.LayoutControl) and FlipView (DevExpress.Xpf.WindowsUI).
 using System.Collections;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace DevExpress.Xpf.LayoutControl
 {
@@ -14,8 +15,8 @@ namespace DevExpress.Xpf.LayoutControl
 
 namespace DevExpress.Xpf.WindowsUI
 {
-    /// <summary>Shows one of its items at a time: the selected one.</summary>
-    public class FlipView : TabControl
+    /// <summary>A selector of pages; it selects only when told to.</summary>
+    public class FlipView : Selector
     {
     }
 }

@@ -55,11 +55,15 @@ namespace TrueCredit.Client.Framework
 
         public bool StartMeasure(StartAction action)
         {
-            return OnStart(action) && Start(action);
+            return Status == MeasureTaskStatus.Idle && OnStart(action) && Start(action);
         }
 
         public void StopMeasure(StopReason reason)
         {
+            if (Status != MeasureTaskStatus.Measuring)
+            {
+                return;
+            }
             MeasureTask.Stop();
             OnStop(reason);
             DataPresenter.Notify("Stop");
@@ -68,10 +72,7 @@ namespace TrueCredit.Client.Framework
 
         public void Close()
         {
-            if (Status == MeasureTaskStatus.Measuring)
-            {
-                StopMeasure(StopReason.User);
-            }
+            StopMeasure(StopReason.User);
             OnClosing(new CancelEventArgs());
             OnClosed();
         }
