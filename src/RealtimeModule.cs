@@ -10,7 +10,7 @@ namespace DFScan
 {
     public class RealtimeModule : RealtimeModuleBase, IAudioDataReceiver
     {
-        public List<DFScanItem> _itemList;
+        public IList<DFScanItem> _itemList;
         private const string NewTable = "DF:LIST:NEWTable";
         private const string AddPoint = "DF:LIST:ADDPoint";
         public bool SaveAudio { get; set; }

@@ -35,7 +35,7 @@ namespace DFScan
         private int _time;
         readonly RealtimeModule _module;
 
-        List<DFScanItem> _itemList = new List<DFScanItem>();
+        ObservableCollection<DFScanItem> _itemList = new ObservableCollection<DFScanItem>();
         List<SaveAudioData> _audioList = new List<SaveAudioData>();
         private Arrangement _arrangement = Arrangement.Card; 
 
@@ -51,6 +51,7 @@ namespace DFScan
         public RealtimeUI(RealtimeModule module)
         {
             this.InitializeComponent();
+            _freqList.ItemsSource = _itemList;
             _module = module;
             _btnAddNew.ItemClick += (o, e) =>
             {
@@ -74,6 +75,7 @@ namespace DFScan
                     _barType.IsEnabled = false;
 
                     string audioPath = FilePathNames.AudioDataDirectory + "\\DFScan\\" + DateTime.Now.ToString("yyyyMMdd-HH.mm");
+                    _audioList.Clear();
                     for (int i = 0; i < _dfscanCardList.Count; i++)
                     {
                         _dfscanCardList[i].Active = true;
