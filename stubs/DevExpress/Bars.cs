@@ -46,8 +46,7 @@ namespace DevExpress.Xpf.Bars
     public class BarEditItem : ContentControl
     {
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register(
-            "EditValue", typeof(object), typeof(BarEditItem), new FrameworkPropertyMetadata(null,
-                FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+            "EditValue", typeof(object), typeof(BarEditItem), new PropertyMetadata(null,
                 (d, e) => ((BarEditItem)d).OnEditValueChanged(e.NewValue)));
 
         public static readonly RoutedEvent EditValueChangedEvent = EventManager.RegisterRoutedEvent(
