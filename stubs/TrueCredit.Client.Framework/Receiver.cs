@@ -161,7 +161,8 @@ namespace TrueCredit.Client.Framework
 
         public void Start(string command)
         {
-            List<KeyValueString> points = _receiver.Points(ScpiTaskID);
+            var arguments = new KeyValueString(command.Substring(command.IndexOf(' ') + 1));
+            List<KeyValueString> points = _receiver.Points(Receiver.Value(arguments, "taskid"));
             _thread = new Thread(() => Run(points)) { IsBackground = true };
             _thread.Start();
         }
