@@ -513,6 +513,7 @@ namespace DFScan
                 if (of.ShowDialog() == true)
                 {
                     string path = of.FileName;
+                    _btnAllDelete_ItemClick(sender, e);
                     loadDFScanList(path);
                 }
             }
@@ -864,6 +865,7 @@ namespace DFScan
         private void _pageView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             DFScanPage page = _pageView.SelectedItem as DFScanPage;
+            if (page == null) { return; }
             DFScanItem item = page.DFScanItem;
             FrameworkCore.MainWindowGui.SetInputParamPanel(item.ParamsProperty, string.Format("{0}#{1}", _module.Descriptor.Name, item.Index));
         }
