@@ -20,7 +20,6 @@ namespace TrueCredit.Client.Framework
     public class AudioManager
     {
         private readonly LongLivedConnect _connect;
-        private IAudioDataReceiver _holder;
 
         public AudioManager(LongLivedConnect connect)
         {
@@ -29,7 +28,7 @@ namespace TrueCredit.Client.Framework
 
         public bool IsBusy
         {
-            get { return _holder != null; }
+            get { return _connect.Receiver.AudioHolder != null; }
         }
 
         /// <summary>Adds playaudio, audioformat and, where saving is offered, saveaudiodata to the table.</summary>
@@ -73,18 +72,19 @@ namespace TrueCredit.Client.Framework
         /// <summary>Hands the receiver's audio to receiver, interrupting the module that held it.</summary>
         public void Takeover(IAudioDataReceiver receiver, string format, bool tcp)
         {
-            if (_holder != null && _holder != receiver)
+            IAudioDataReceiver holder = _connect.Receiver.AudioHolder;
+            if (holder != null && holder != receiver)
             {
-                _holder.AudioDataInterrupted();
+                holder.AudioDataInterrupted();
             }
-            _holder = receiver;
+            _connect.Receiver.AudioHolder = receiver;
         }
 
         public void Release(IAudioDataReceiver receiver, StopReason reason)
         {
-            if (_holder == receiver)
+            if (_connect.Receiver.AudioHolder == receiver)
             {
-                _holder = null;
+                _connect.Receiver.AudioHolder = null;
             }
         }
     }

@@ -1,5 +1,7 @@
 // Plain in-process stand-in for the direction-finding receiver (a device) that the host framework
 // talks to over SCPI, and for the framework's connections to it. One receiver stands at each address.
+// Its audio is PCM, a tone for each frequency; with the audio format set to MP3 it hands no audio,
+// as no MP3 encoder is to be had here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,6 +17,9 @@ namespace TrueCredit.Client.Framework
         private readonly Dictionary<string, List<KeyValueString>> _tasks = new Dictionary<string, List<KeyValueString>>();
         private int _lastTaskId;
         private string _audioFormat = "PCM";
+
+        /// <summary>The module that holds this receiver's audio, if any (AudioManager.Takeover until Release).</summary>
+        internal IAudioDataReceiver AudioHolder { get; set; }
 
         public static Receiver At(string ipAddress, int port)
         {
@@ -111,6 +116,11 @@ namespace TrueCredit.Client.Framework
             _receiver = Receiver.At(ipAddress, port);
         }
 
+        internal Receiver Receiver
+        {
+            get { return _receiver; }
+        }
+
         public string SingleCallString(string command)
         {
             return _receiver.Call(command);
@@ -139,7 +149,8 @@ namespace TrueCredit.Client.Framework
 
     /// <summary>
     /// A measure task on a receiver: once started, it dwells on each point of its table in turn,
-    /// handing a measure result to dataIncoming every 100 ms, until it is stopped.
+    /// handing a measure result to dataIncoming every 100 ms, and the audio of those 100 ms to the
+    /// module that holds the receiver's audio, until it is stopped.
     /// </summary>
     public class MeasureTaskServiceCall
     {
@@ -149,6 +160,7 @@ namespace TrueCredit.Client.Framework
         private readonly Random _random = new Random();
         private Thread _thread;
         private volatile bool _stopping;
+        private long _audioFrame;
 
         public MeasureTaskServiceCall(string ipAddress, int port, Action<object> dataIncoming, Action taskCompleted)
         {
@@ -183,6 +195,7 @@ namespace TrueCredit.Client.Framework
                     while (!_stopping && DateTime.Now < leave)
                     {
                         _dataIncoming(Measure(point));
+                        HandAudio(Number(point, "frequency"));
                         Thread.Sleep(100);
                     }
                 }
@@ -217,6 +230,37 @@ namespace TrueCredit.Client.Framework
             }
             result.Set("spectrum", spectrum);
             return result;
+        }
+
+        /// <summary>
+        /// 100 ms of PCM at the format that AUDio:FORMat? answers, for the module that holds the audio:
+        /// a tone of ten hertz for each megahertz of the frequency. Nothing while the format is not PCM.
+        /// </summary>
+        private void HandAudio(double frequency)
+        {
+            IAudioDataReceiver holder = _receiver.AudioHolder;
+            string[] format = _receiver.Call("AUDio:FORMat?").Split(',');
+            if (holder == null || format[0] != "PCM")
+            {
+                return;
+            }
+            int channels = int.Parse(format[1]), rate = int.Parse(format[2]), bytes = int.Parse(format[3]) / 8;
+            byte[] audio = new byte[rate / 10 * channels * bytes];
+            for (int frame = 0; frame < rate / 10; frame++, _audioFrame++)
+            {
+                long sample = (long)(Math.Sin(2 * Math.PI * frequency * 10 * _audioFrame / rate) * (1L << (bytes * 8 - 3)));
+                if (bytes == 1)
+                {
+                    sample += 128; // 8-bit PCM is unsigned
+                }
+                for (int b = 0; b < channels * bytes; b++)
+                {
+                    audio[frame * channels * bytes + b] = (byte)(sample >> (8 * (b % bytes)));
+                }
+            }
+            var result = new MeasureResult();
+            result.Set("audiodata", audio);
+            holder.AudioDataIncoming(result);
         }
 
         private static double Number(KeyValueString point, string key)
