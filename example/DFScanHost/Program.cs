@@ -26,13 +26,23 @@ namespace DFScanHost
             start.Click += (s, e) => module.StartMeasure(StartAction.User);
             stop.Click += (s, e) => module.StopMeasure(StopReason.User);
 
+            // The module's entry on the host's ribbon: checking it runs its measure process.
+            var ribbonModule = new GCDFScan();
+            var ribbonItem = ribbonModule.CreateRibbonPageItem();
+            ribbonItem.Checked += (s, e) => ribbonModule.MeasureModuleProcess(null);
+
             var bar = new StackPanel { Orientation = Orientation.Horizontal };
+            bar.Children.Add(ribbonItem);
             bar.Children.Add(start);
             bar.Children.Add(stop);
             bar.Children.Add((UIElement)module.AdditionalToolBar);
             var root = new DockPanel();
             DockPanel.SetDock(bar, Dock.Top);
             root.Children.Add(bar);
+            // The host's parameter panel, at the right: it shows the parameters that the module hands it.
+            var paramPanel = new ScrollViewer { Content = FrameworkCore.MainWindowGui.InputParamPanel };
+            DockPanel.SetDock(paramPanel, Dock.Right);
+            root.Children.Add(paramPanel);
             root.Children.Add((UIElement)module.Content);
 
             var window = new Window { Title = descriptor.Name, Content = root, Width = 1280, Height = 800 };

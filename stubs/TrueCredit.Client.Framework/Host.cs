@@ -2,9 +2,12 @@
 // the log, the data folders and the chart settings file. The host program itself is not rebuilt.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
@@ -39,15 +42,52 @@ namespace TrueCredit.Client.Framework
         }
     }
 
-    /// <summary>Stands in for the host's main window: it has no parameter panel and opens no other module.</summary>
+    /// <summary>Stands in for the host's main window: its parameter panel, and opening the map tool.</summary>
     public class MainWindowGui
     {
+        /// <summary>The parameter panel, which the host docks beside the module.</summary>
+        public StackPanel InputParamPanel { get; } = new StackPanel { Width = 240 };
+
+        /// <summary>
+        /// Shows the table's visible items, each as its description and a text box with its value; an edit,
+        /// on Enter or on leaving the box, is set with SetValue as the type of the item's value, or refused.
+        /// </summary>
         public void SetInputParamPanel(PropertyTable table, string schemeName)
         {
+            InputParamPanel.Children.Clear();
+            foreach (PropertyItem item in table.Items.Where(i => i.Visible))
+            {
+                var box = new TextBox { Text = Convert.ToString(item.Value, CultureInfo.InvariantCulture), IsReadOnly = item.Readonly };
+                Action commit = () =>
+                {
+                    try
+                    {
+                        if (!item.Readonly && box.Text != Convert.ToString(item.Value, CultureInfo.InvariantCulture))
+                        {
+                            table.SetValue(item.Name, Convert.ChangeType(box.Text, item.Value.GetType(), CultureInfo.InvariantCulture));
+                        }
+                    }
+                    catch (Exception e) when (e is FormatException || e is OverflowException)
+                    {
+                    }
+                    box.Text = Convert.ToString(item.Value, CultureInfo.InvariantCulture);
+                };
+                box.KeyUp += (s, e) => { if (e.Key == Key.Enter) commit(); };
+                box.LostFocus += (s, e) => commit();
+                InputParamPanel.Children.Add(new TextBlock { Text = item.Description, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) });
+                InputParamPanel.Children.Add(box);
+            }
         }
 
+        /// <summary>Opens the map tool; the stand-in host opens no other module.</summary>
         public void CreateModuleGui(IModuleDescriptor descriptor, LaunchContext launchContext, bool activate, bool floating)
         {
+            if (descriptor == MapModule.Descriptor)
+            {
+                FrameworkCore.MapModule = new MapModule();
+                LogHelper.Info("地图已打开。");
+                return;
+            }
             LogHelper.Warn("此宿主不能打开其他模块。");
         }
     }
@@ -169,12 +209,24 @@ namespace TrueCredit.Client.Framework
         }
     }
 
-    /// <summary>The base of a module's entry on the host's ribbon.</summary>
+    /// <summary>
+    /// The base of a module's entry on the host's ribbon. Its table holds what the host keeps for a
+    /// measure: the measure mode and whether audio is played here or sent over TCP; its Tag names the
+    /// audio listener.
+    /// </summary>
     public abstract class BlankMeasureModule
     {
         protected AbstractModuleDescriptor _descriptor;
         protected BlankMeasureModule _module;
         protected PropertyTable _propertyTable = new PropertyTable();
+
+        protected BlankMeasureModule()
+        {
+            _propertyTable.AddItem(new PropertyItem { Name = "MeasureMode", Value = string.Empty, Description = "测量模式", ValueTypeName = "String", Category = "测量" });
+            _propertyTable.AddItem(new PropertyItemBoolean("playaudio", "播放音频", "音频选项", "是否播放音频。", false));
+            _propertyTable.AddItem(new PropertyItemBoolean("tcpaudio", "TCP音频", "音频选项", "是否通过 TCP 发送音频。", false));
+            _propertyTable.Tag = GetType().Name;
+        }
 
         public AbstractModuleDescriptor Descriptor
         {

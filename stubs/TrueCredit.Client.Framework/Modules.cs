@@ -1,6 +1,7 @@
 // Plain stand-in for the host framework's module types: descriptors, launch contexts, and the
 // module interface through which the host initialises, starts, stops and closes a module.
 using System;
+using System.Globalization;
 using System.Windows.Media;
 
 namespace TrueCredit.Client.Framework
@@ -120,10 +121,39 @@ namespace TrueCredit.Client.Framework
 
     public static class ModuleManager
     {
-        /// <summary>The stand-in host holds no other module.</summary>
+        /// <summary>The stand-in host holds one other module, the map tool ("地图").</summary>
         public static IModuleDescriptor GetModuleDescriptorByName(string name)
         {
-            return null;
+            return name == MapModule.Descriptor.Name ? MapModule.Descriptor : null;
+        }
+    }
+
+    /// <summary>
+    /// Stands in for the host's map tool (a map renderer is not rebuilt): it writes to the log the
+    /// bearing that a module hands it with each measure result.
+    /// </summary>
+    public class MapModule : IMapModule
+    {
+        public static readonly IModuleDescriptor Descriptor = new MapModuleDescriptor();
+
+        public void SetMeasureResule(MeasureResult result)
+        {
+            LogHelper.Info(string.Format(CultureInfo.InvariantCulture, "地图：{0}（{1}）{2}MHz@{3}kHz 最大概率方位 {4}°",
+                result.Get<string>("ShowExternalMapModuleName"), result.Get<string>("idstring"),
+                result.Get<double>("frequency"), result.Get<float>("bandwidth"), result.Get<double>("maxbearing")));
+        }
+
+        private class MapModuleDescriptor : IModuleDescriptor
+        {
+            public string Name
+            {
+                get { return "地图"; }
+            }
+
+            public string FunctionKey
+            {
+                get { return "Map"; }
+            }
         }
     }
 }
