@@ -57,12 +57,13 @@ namespace TrueCredit.Client.Framework
             InputParamPanel.Children.Clear();
             foreach (PropertyItem item in table.Items.Where(i => i.Visible))
             {
-                var box = new TextBox { Text = Convert.ToString(item.Value, CultureInfo.InvariantCulture), IsReadOnly = item.Readonly };
+                Func<string> shown = () => Convert.ToString(item.Value, CultureInfo.InvariantCulture);
+                var box = new TextBox { Text = shown(), IsReadOnly = item.Readonly };
                 Action commit = () =>
                 {
                     try
                     {
-                        if (!item.Readonly && box.Text != Convert.ToString(item.Value, CultureInfo.InvariantCulture))
+                        if (!item.Readonly && box.Text != shown())
                         {
                             table.SetValue(item.Name, Convert.ChangeType(box.Text, item.Value.GetType(), CultureInfo.InvariantCulture));
                         }
@@ -70,7 +71,7 @@ namespace TrueCredit.Client.Framework
                     catch (Exception e) when (e is FormatException || e is OverflowException)
                     {
                     }
-                    box.Text = Convert.ToString(item.Value, CultureInfo.InvariantCulture);
+                    box.Text = shown();
                 };
                 box.KeyUp += (s, e) => { if (e.Key == Key.Enter) commit(); };
                 box.LostFocus += (s, e) => commit();
