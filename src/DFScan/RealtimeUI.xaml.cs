@@ -76,6 +76,7 @@ namespace DFScan
 
                     string audioPath = FilePathNames.AudioDataDirectory + "\\DFScan\\" + DateTime.Now.ToString("yyyyMMdd-HH.mm");
                     _audioList.Clear();
+                    _prevFrequency = double.NaN;
                     for (int i = 0; i < _dfscanCardList.Count; i++)
                     {
                         _dfscanCardList[i].Active = true;
@@ -329,7 +330,7 @@ namespace DFScan
             _pt.SetCategoryVisible("附加参数", false);
             _pt.SetCategoryVisible("音频选项", false);
             DFScanItem item = new DFScanItem(_pt);
-            item.Index = _dfscanCardList.Count;
+            item.Index = _itemList.Count == 0 ? 0 : _itemList.Max(i => i.Index) + 1;
             item.ParamsProperty.Tag = item.Index;
             item.Frequency = frequency; item.ParamsProperty.SetValue("frequency", frequency);
             item.Bandwidth = 150; item.ParamsProperty.SetValue("bandwidth", 150f);
