@@ -245,7 +245,8 @@ namespace DFScan
 
             if (_mapWatch.Elapsed.TotalMilliseconds >= 500
                 && FrameworkCore.IsMapModuleAvailable()
-                && _showExternalMap)
+                && _showExternalMap
+                && _nowMScan != null)
             {
                 result.Set<string>("ShowExternalMapModuleName", "频率表测向");
                 result.Set("bandwidth", bandwidth);
@@ -748,7 +749,11 @@ namespace DFScan
             {
                 return;
             }
-            double v = Convert.ToDouble(_tbFreq.Text.Trim());
+            double v;
+            if (!double.TryParse(_tbFreq.Text.Trim(), out v))
+            {
+                return;
+            }
             addNewMscanCard(v);
             _tbFreq.Clear();
         }
@@ -768,7 +773,11 @@ namespace DFScan
                 {
                     return;
                 }
-                double v = Convert.ToDouble(_tbFreq.Text.Trim());
+                double v;
+                if (!double.TryParse(_tbFreq.Text.Trim(), out v))
+                {
+                    return;
+                }
                 addNewMscanCard(v);
                 _tbFreq.Clear();
             }
