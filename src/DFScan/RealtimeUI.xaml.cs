@@ -121,9 +121,9 @@ namespace DFScan
                     break;
                 case "SetInputParams":
                     _pt = param as PropertyTable;
-                    List<string> auditoFOrmat = new List<string>() { "PCM", "MP3" };
+                    List<string> audioFormats = new List<string>() { "PCM", "MP3" };
                     _barEditAudioFormatSource.ItemsSource = null;
-                    _barEditAudioFormatSource.ItemsSource = auditoFOrmat;
+                    _barEditAudioFormatSource.ItemsSource = audioFormats;
                     List<string> arrs = new List<string>() { "卡片", "分页", "条目" };
                     _barTypeSource.ItemsSource = arrs;
 
@@ -665,16 +665,16 @@ namespace DFScan
             {
                 return null;
             }
-            DFScanPage DFScanCard = null;
+            DFScanPage mscanPage = null;
             foreach (DFScanPage card in _dfscanPageList)
             {
                 if (card.Frequency == frequency)
                 {
-                    DFScanCard = card;
+                    mscanPage = card;
                     break;
                 }
             }
-            return DFScanCard;
+            return mscanPage;
         }
 
         public DFScanEntry GetMScanEntry(double frequency)
@@ -683,16 +683,16 @@ namespace DFScan
             {
                 return null;
             }
-            DFScanEntry DFScanCard = null;
+            DFScanEntry mscanEntry = null;
             foreach (DFScanEntry card in _dfscanEntryList)
             {
                 if (card.Frequency == frequency)
                 {
-                    DFScanCard = card;
+                    mscanEntry = card;
                     break;
                 }
             }
-            return DFScanCard;
+            return mscanEntry;
         }
 
 
