@@ -83,7 +83,6 @@ namespace DFScan
             ShwoAsDBM = shwoAsDBM;
 
             string messageInfo = string.Empty;
-            string azimuthInfo = string.Empty;
 
             float bearing = -1;
             float quality = 0;
@@ -127,7 +126,7 @@ namespace DFScan
                     }
                     else
                     {
-                        bearing = ((float)(compass + orginalBearing)) % 360;
+                        bearing = (compass + orginalBearing) % 360;
                         this._lbAzimuth.Content = "罗盘:" + compass.ToString("f2") + "°\r\n电平小于门限";
                     }
 
@@ -144,7 +143,7 @@ namespace DFScan
                     }
                     else
                     {
-                        bearing = ((float)(compass + orginalBearing)) % 360;
+                        bearing = (compass + orginalBearing) % 360;
                         this._lbAzimuth.Content = "罗盘:" + compass.ToString("f2") + "°\r\n实时:"
                             + orginalBearing.ToString("f2") + "°\r\n真北:" + bearing.ToString("f2") + "°";
                     }

@@ -226,23 +226,23 @@ namespace DFScan
                     }
                     else if (i.Value is float)
                     {
-                        i.Value = Convert.ToSingle(newValueString.ToString());
+                        i.Value = Convert.ToSingle(newValueString);
                     }
                     else if (i.Value is double)
                     {
-                        i.Value = Convert.ToDouble(newValueString.ToString());
+                        i.Value = Convert.ToDouble(newValueString);
                     }
                     else if (i.Value is short)
                     {
-                        i.Value = Convert.ToInt16(newValueString.ToString());
+                        i.Value = Convert.ToInt16(newValueString);
                     }
                     else if (i.Value is int)
                     {
-                        i.Value = Convert.ToInt32(newValueString.ToString());
+                        i.Value = Convert.ToInt32(newValueString);
                     }
                     else if (i.Value is bool)
                     {
-                        i.Value = Convert.ToBoolean(newValueString.ToString());
+                        i.Value = Convert.ToBoolean(newValueString);
                     }
                 }
             }

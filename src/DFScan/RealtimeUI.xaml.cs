@@ -281,7 +281,7 @@ namespace DFScan
                     throw new Exception("Fps 设置值必须大于等于零");
                 }
                 _fps = value;
-                _intervalTime = (value == 0) ? 0 : (int)(1000 / value);
+                _intervalTime = (value == 0) ? 0 : 1000 / value;
             }
         }
         #endregion
